@@ -361,7 +361,7 @@ namespace QQRobotInterface
                 client.Encoding = Encoding.UTF8;
                 // DownloadString blocks until the reply arrives, and a failed request throws out
                 // of the page.
-                return client.DownloadString("http://api.kuaidi100.com/api?id=YOUR_KUAIDI100_API_KEY&com=" + match.Groups[1].Value.Trim() + "&nu=" + match.Groups[match.Groups.Count - 1].Value.Trim() + "&show=3&muti=1&order=asc");
+                return client.DownloadString(ConfigurationManager.AppSettings["kuaidi100"] + "?id=YOUR_KUAIDI100_API_KEY&com=" + match.Groups[1].Value.Trim() + "&nu=" + match.Groups[match.Groups.Count - 1].Value.Trim() + "&show=3&muti=1&order=asc");
             }
             // This check comes after the carrier pattern, which needs a space and an argument, so
             // the bare word reaches this point.
@@ -381,7 +381,7 @@ namespace QQRobotInterface
                     return string.Format("发现图片：http://qun.qq.com/cgi/svr/chatimg/get?pic={0}&gid={2}&time={1}\n\n", Message.Substring(index, num2 - index), (int) (DateTime.Now - DateTime.Parse("1970-1-1")).TotalSeconds, ExternalId);
                 }
             }
-            if (Message.Trim().Equals("h", StringComparison.InvariantCultureIgnoreCase)) return "\r\n使用方法为命令+空格+参数，可用命令如下\r\nhelp：查看小I帮助菜单，例如：help\r\nkuaidi：查看快递帮助菜单，例如：kuaid\r\nip：查询IP地址或者域名所属地，例如：ip solralio.cn\r\nid：查询身份证号码，例如：id 220103198810101010\r\ntoday：查询历史上的今天，例如：today\r\nm：查询手机号码归属地，例如：m 13800000000\r\ntq：查询天气预报，例如：tq 上海\r\njoke：讲一个笑话，例如：joke\r\nalexa：查询网站alexa排名，例如：alexa solralio.cn\r\nbaidu：查询网站百度收录数，例如：baidu solralio.cn\r\npr：查询网站 Google PR值，例如：pr solralio.cn\r\nwb：查询五笔字根，例如：wb 发\r\njt：转化成简体字，例如：jt 我想要轉化成簡體啊\r\nft：转化成繁体字，例如：ft 我想要转化成简体啊\r\nlt：发起QQ聊天，例如：lt 10001\r\nmd5：计算MD5值，例如：md5 admin\r\nqh：区号，例如：qh 0571或者qh 上海\r\nyb：邮编，例如：yb 0571或者yb 上海\r\n";
+            if (Message.Trim().Equals("h", StringComparison.InvariantCultureIgnoreCase)) return "\r\n使用方法为命令+空格+参数，可用命令如下\r\nhelp：查看小I帮助菜单，例如：help\r\nkuaidi：查看快递帮助菜单，例如：kuaidi\r\nip：查询IP地址或者域名所属地，例如：ip solralio.cn\r\nid：查询身份证号码，例如：id 220103198810101010\r\ntoday：查询历史上的今天，例如：today\r\nm：查询手机号码归属地，例如：m 13800000000\r\ntq：查询天气预报，例如：tq 上海\r\njoke：讲一个笑话，例如：joke\r\nalexa：查询网站alexa排名，例如：alexa solralio.cn\r\nbaidu：查询网站百度收录数，例如：baidu solralio.cn\r\npr：查询网站 Google PR值，例如：pr solralio.cn\r\nwb：查询五笔字根，例如：wb 发\r\njt：转化成简体字，例如：jt 我想要轉化成簡體啊\r\nft：转化成繁体字，例如：ft 我想要转化成简体啊\r\nlt：发起QQ聊天，例如：lt 10001\r\nmd5：计算MD5值，例如：md5 admin\r\nqh：区号，例如：qh 0571或者qh 上海\r\nyb：邮编，例如：yb 0571或者yb 上海\r\n";
             string str = Xiaoi.xiaoi.chatXiaoi(Message);
             // Literal backslash-r sequences in the chat reply become carriage returns. A null or
             // empty reply gets the fixed fallback text.
