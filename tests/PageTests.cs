@@ -41,11 +41,11 @@ public class PageTests : IClassFixture<Server>
 
     public PageTests(Server server) => http = server.Http;
 
-    string Post(string id, string sender, string message)
-    {
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["ExternalId"] = id, ["Sender"] = sender, ["Message"] = message });
-        return http.PostAsync("Default.aspx", form).Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
-    }
+    static FormUrlEncodedContent Form(string id, string sender, string message) =>
+        new FormUrlEncodedContent(new Dictionary<string, string> { ["ExternalId"] = id, ["Sender"] = sender, ["Message"] = message });
+
+    string Post(string id, string sender, string message) =>
+        http.PostAsync("Default.aspx", Form(id, sender, message)).Result.EnsureSuccessStatusCode().Content.ReadAsStringAsync().Result;
 
     /// <summary>Posts a chat message and returns the reply without its font tag.</summary>
     string Say(string id, string sender, string message)
@@ -205,7 +205,6 @@ public class PageTests : IClassFixture<Server>
             }
         };
         using var other = new HttpClient(handler) { BaseAddress = http.BaseAddress };
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["ExternalId"] = "0", ["Sender"] = "2014", ["Message"] = "h" });
-        Assert.Equal("", other.PostAsync("Default.aspx", form).Result.Content.ReadAsStringAsync().Result);
+        Assert.Equal("", other.PostAsync("Default.aspx", Form("0", "2014", "h")).Result.Content.ReadAsStringAsync().Result);
     }
 }
