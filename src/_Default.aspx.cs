@@ -50,34 +50,38 @@ namespace QQRobotInterface
                 else
                 {
                     int num = 0;
-                    if (Cache[key] != null)
+                    // The count is read once and replaced under one lock, so messages that arrive
+                    // together from one sender are all counted.
+                    lock (Cache)
                     {
-                        num = (int) Cache[key];
-                        // Cache.Add does not replace an existing entry, so the old count is
-                        // removed before the new one is added. Each message adds the entry again
-                        // with a new absolute expiry, so the count resets only after a full quiet
-                        // period, not on fixed one-minute boundaries.
-                        Cache.Remove(key);
+                        object count = Cache[key];
+                        if (count != null)
+                        {
+                            num = (int) count;
+                            // Cache.Add does not replace an existing entry, so the old count is
+                            // removed before the new one is added. Each message adds the entry again
+                            // with a new absolute expiry, so the count resets only after a full quiet
+                            // period, not on fixed one-minute boundaries.
+                            Cache.Remove(key);
+                        }
+                        num++;
+                        // Within one window, messages 1 to 15 are handled, 16 to 20 get only the
+                        // warning, and from 21 on nothing is written back. Past 20, each further
+                        // message pushes the expiry ten minutes out again, so a sender stays silenced
+                        // until ten minutes pass with no message.
+                        Cache.Add(key, num, null, DateTime.Now.AddMinutes(num > 20 ? 10.0 : 1.0), TimeSpan.Zero, CacheItemPriority.High, null);
                     }
-                    num++;
-                    // Within one window, messages 1 to 15 are handled, 16 to 20 get only the
-                    // warning, and from 21 on nothing is written back. Past 20, each further
-                    // message pushes the expiry ten minutes out again, so a sender stays silenced
-                    // until ten minutes pass with no message.
                     if (num > 20)
                     {
-                        Cache.Add(key, num, null, DateTime.Now.AddMinutes(10.0), TimeSpan.Zero, CacheItemPriority.High, null);
                     }
                     else
                     {
                         if (num > 15)
                         {
                             Response.Write("您发送的速度太快了，还是休息一下吧。");
-                            Cache.Add(key, num, null, DateTime.Now.AddMinutes(1.0), TimeSpan.Zero, CacheItemPriority.High, null);
                         }
                         else
                         {
-                            Cache.Add(key, num, null, DateTime.Now.AddMinutes(1.0), TimeSpan.Zero, CacheItemPriority.High, null);
                             // ExternalId "0" takes the direct-message path. The negative codes are
                             // events handled below, and any other all-digit value is handled
                             // further down as a group message.
@@ -203,10 +207,13 @@ namespace QQRobotInterface
                 else
                 {
                     // One queued message is handed out per poll, so a backlog of n entries needs n
-                    // requests.
-                    if (que.Count > 0)
+                    // requests. The lock keeps the count check and the dequeue together.
+                    lock (que.SyncRoot)
                     {
-                        Response.Write(que.Dequeue() as string);
+                        if (que.Count > 0)
+                        {
+                            Response.Write(que.Dequeue() as string);
+                        }
                     }
                 }
             }
