@@ -40,43 +40,43 @@ namespace QQRobotInterface
             {
                 // Trim throws when a form field is absent, so every post must carry all three
                 // fields.
-                string str = Request.Form["ExternalId"].Trim();
-                string key = Request.Form["Sender"].Trim();
-                string str2 = Request.Form["Message"].Trim();
+                string ExternalId = Request.Form["ExternalId"].Trim();
+                string Sender = Request.Form["Sender"].Trim();
+                string Message = Request.Form["Message"].Trim();
                 // Blocked senders get no reply and are not counted by the rate limit.
-                if (hashHei.Contains(key))
+                if (hashHei.Contains(Sender))
                 {
                 }
                 else
                 {
-                    int num = 0;
+                    int count = 0;
                     // The count is read once and replaced under one lock, so messages that arrive
                     // together from one sender are all counted.
                     lock (Cache)
                     {
-                        object count = Cache[key];
-                        if (count != null)
+                        object cached = Cache[Sender];
+                        if (cached != null)
                         {
-                            num = (int) count;
+                            count = (int) cached;
                             // Cache.Add does not replace an existing entry, so the old count is
                             // removed before the new one is added. Each message adds the entry again
                             // with a new absolute expiry, so the count resets only after a full quiet
                             // period, not on fixed one-minute boundaries.
-                            Cache.Remove(key);
+                            Cache.Remove(Sender);
                         }
-                        num++;
+                        count++;
                         // Within one window, messages 1 to 15 are handled, 16 to 20 get only the
                         // warning, and from 21 on nothing is written back. Past 20, each further
                         // message pushes the expiry ten minutes out again, so a sender stays silenced
                         // until ten minutes pass with no message.
-                        Cache.Add(key, num, null, DateTime.Now.AddMinutes(num > 20 ? 10.0 : 1.0), TimeSpan.Zero, CacheItemPriority.High, null);
+                        Cache.Add(Sender, count, null, DateTime.Now.AddMinutes(count > 20 ? 10.0 : 1.0), TimeSpan.Zero, CacheItemPriority.High, null);
                     }
-                    if (num > 20)
+                    if (count > 20)
                     {
                     }
                     else
                     {
-                        if (num > 15)
+                        if (count > 15)
                         {
                             Response.Write("您发送的速度太快了，还是休息一下吧。");
                         }
@@ -85,76 +85,76 @@ namespace QQRobotInterface
                             // ExternalId "0" takes the direct-message path. The negative codes are
                             // events handled below, and any other all-digit value is handled
                             // further down as a group message.
-                            if (str == "0")
+                            if (ExternalId == "0")
                             {
-                                string str3 = this.ProcessContent(str, key, str2);
+                                string reply = this.ProcessContent(ExternalId, Sender, Message);
                                 // The upper bound of Next is exclusive, so the colour is 0 to
                                 // 0xFFFFFE, written as a decimal number.
-                                Response.Write("[font=宋体,9," + new Random().Next(0, 0xffffff).ToString() + "]" + str3);
+                                Response.Write("[font=宋体,9," + new Random().Next(0, 0xffffff).ToString() + "]" + reply);
                                 // The owner's own messages are not reported back to the owner.
-                                if (key != this.qq)
+                                if (Sender != this.qq)
                                 {
-                                    que.Enqueue(string.Format("0\n" + this.qq + "\n{0}对机器人说：{1}", key, str2));
+                                    que.Enqueue(string.Format("0\n" + this.qq + "\n{0}对机器人说：{1}", Sender, Message));
                                 }
                             }
                             else
                             {
-                                if (str == "-1")
+                                if (ExternalId == "-1")
                                 {
                                     // Cache["receive"] keeps only the latest event text. Each
                                     // write replaces it.
-                                    Cache["receive"] = string.Format("收到加好友的请求：{0}的消息：{1}", key, str2);
-                                    que.Enqueue("0\n" + this.qq + "\n" + key + "加我为好友");
-                                    Response.Write(str2 + " " + this.ChangeState());
+                                    Cache["receive"] = string.Format("收到加好友的请求：{0}的消息：{1}", Sender, Message);
+                                    que.Enqueue("0\n" + this.qq + "\n" + Sender + "加我为好友");
+                                    Response.Write(Message + " " + this.ChangeState());
                                 }
                                 else
                                 {
-                                    if (str == "-2")
+                                    if (ExternalId == "-2")
                                     {
-                                        StringReader reader = new StringReader(str2);
-                                        for (string str4 = reader.ReadLine(); str4 != null; str4 = reader.ReadLine())
+                                        StringReader reader = new StringReader(Message);
+                                        for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
                                         {
                                             // Each line is "number state text". The state is
                                             // matched without regard to case and stored as sent.
-                                            Match match = Regex.Match(str4, @"^(\d+) (ONLINE|OFFLINE|AWAY|HIDDEN) (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-                                            string str5 = match.Groups[1].ToString();
-                                            string str6 = match.Groups[2].ToString();
-                                            string str7 = match.Groups[3].ToString();
+                                            Match match = Regex.Match(line, @"^(\d+) (ONLINE|OFFLINE|AWAY|HIDDEN) (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                                            string number = match.Groups[1].ToString();
+                                            string state = match.Groups[2].ToString();
+                                            string text = match.Groups[3].ToString();
                                             // The value array holds the trailing text first and
                                             // the state second, the reverse of their order in the
                                             // line. A later line for the same number overwrites
                                             // the earlier one.
-                                            hashFriends[str5] = new string[] { str7, str6 };
+                                            hashFriends[number] = new string[] { text, state };
                                         }
                                     }
                                     else
                                     {
-                                        if (str == "-3")
+                                        if (ExternalId == "-3")
                                         {
                                             // Signature changes from this one number are neither
                                             // recorded nor answered.
-                                            if (key != "100000001")
+                                            if (Sender != "100000001")
                                             {
-                                                Cache["receive"] = string.Format("收到QQ：{0}的签名：{1}", key, str2);
-                                                Response.Write(string.Format("{0}，您的新签名很有意思：{1}", key, str2));
+                                                Cache["receive"] = string.Format("收到QQ：{0}的签名：{1}", Sender, Message);
+                                                Response.Write(string.Format("{0}，您的新签名很有意思：{1}", Sender, Message));
                                             }
                                         }
                                         else
                                         {
-                                            if (str == "-4")
+                                            if (ExternalId == "-4")
                                             {
-                                                StringReader reader2 = new StringReader(str2);
-                                                for (string str8 = reader2.ReadLine(); str8 != null; str8 = reader2.ReadLine())
+                                                StringReader reader = new StringReader(Message);
+                                                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
                                                 {
-                                                    Match match2 = Regex.Match(str8, @"^(\d+) (ONLINE|OFFLINE|AWAY|HIDDEN) (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
-                                                    string str9 = match2.Groups[1].ToString();
-                                                    string str10 = match2.Groups[2].ToString();
-                                                    string str11 = match2.Groups[3].ToString();
-                                                    hashFriends[str9] = new string[] { str11, str10 };
+                                                    Match match = Regex.Match(line, @"^(\d+) (ONLINE|OFFLINE|AWAY|HIDDEN) (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+                                                    string number = match.Groups[1].ToString();
+                                                    string state = match.Groups[2].ToString();
+                                                    string text = match.Groups[3].ToString();
+                                                    hashFriends[number] = new string[] { text, state };
                                                     // Every contact reported ONLINE in one post appends
                                                     // its own greeting, so several greetings can be
                                                     // joined in one response.
-                                                    if (str10.Equals("ONLINE", StringComparison.InvariantCultureIgnoreCase))
+                                                    if (state.Equals("ONLINE", StringComparison.InvariantCultureIgnoreCase))
                                                     {
                                                         Response.Write(this.ChangeState());
                                                     }
@@ -162,30 +162,30 @@ namespace QQRobotInterface
                                             }
                                             else
                                             {
-                                                if (str == "-5")
+                                                if (ExternalId == "-5")
                                                 {
                                                     que.Enqueue("0\n" + this.qq + "\n机器人重启了！！！");
                                                 }
                                                 else
                                                 {
-                                                    if (str == "-6")
+                                                    if (ExternalId == "-6")
                                                     {
-                                                        que.Enqueue("0\n" + this.qq + "\n" + key + "抖动");
+                                                        que.Enqueue("0\n" + this.qq + "\n" + Sender + "抖动");
                                                         Response.Write("再抖就把你吃掉[face16.gif]\n\n增加表情、字体、字号、颜色、接收群图片，用主动触发发送消息机制代替轮询。");
                                                     }
                                                     else
                                                     {
                                                         // The rate limit counts per sender, not per group.
-                                                        if (Regex.IsMatch(str, @"^\d+$", RegexOptions.Compiled))
+                                                        if (Regex.IsMatch(ExternalId, @"^\d+$", RegexOptions.Compiled))
                                                         {
-                                                            Cache["receive"] = string.Format("收到群：{0}的消息：{1}", str, str2);
-                                                            string str12 = this.ProcessContent(str, key, str2);
-                                                            Response.Write("[font=宋体,9," + new Random().Next(0, 0xffffff).ToString() + "]" + str12);
+                                                            Cache["receive"] = string.Format("收到群：{0}的消息：{1}", ExternalId, Message);
+                                                            string reply = this.ProcessContent(ExternalId, Sender, Message);
+                                                            Response.Write("[font=宋体,9," + new Random().Next(0, 0xffffff).ToString() + "]" + reply);
                                                         }
                                                         else
                                                         {
-                                                            que.Enqueue("0\n" + this.qq + "\n收到QQ：" + key + "未知消息");
-                                                            Response.Write("收到QQ：" + key + "未知消息");
+                                                            que.Enqueue("0\n" + this.qq + "\n收到QQ：" + Sender + "未知消息");
+                                                            Response.Write("收到QQ：" + Sender + "未知消息");
                                                         }
                                                     }
                                                 }
