@@ -272,25 +272,21 @@ namespace QQRobotInterface
             match = Regex.Match(Message, @"^ip (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service = new WebService();
-                return service.GetIP(match.Groups[1].Value.Trim());
+                return new WebService().GetIP(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^id (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service2 = new WebService();
-                return service2.GetUserID(match.Groups[1].Value.Trim());
+                return new WebService().GetUserID(match.Groups[1].Value.Trim());
             }
             if (Message.Trim().Equals("today", StringComparison.InvariantCultureIgnoreCase))
             {
-                WebService service3 = new WebService();
-                return service3.History();
+                return new WebService().History();
             }
             match = Regex.Match(Message, @"^m (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service4 = new WebService();
-                return service4.Mobile(match.Groups[1].Value.Trim());
+                return new WebService().Mobile(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^lt (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
@@ -300,57 +296,48 @@ namespace QQRobotInterface
             match = Regex.Match(Message, @"^tq (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service5 = new WebService();
-                return service5.Weather(match.Groups[1].Value.Trim());
+                return new WebService().Weather(match.Groups[1].Value.Trim());
             }
             // Groups 1 to 3 belong to the yb/qh alternation, so the argument is group 4. Both
             // commands call Zicode with the same argument.
             match = Regex.Match(Message, @"^((yb)|(qh)) (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service6 = new WebService();
-                return service6.Zicode(match.Groups[4].Value.Trim());
+                return new WebService().Zicode(match.Groups[4].Value.Trim());
             }
             match = Regex.Match(Message, @"^alexa (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service7 = new WebService();
-                return service7.alexa(match.Groups[1].Value.Trim());
+                return new WebService().alexa(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^baidu (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service8 = new WebService();
-                return service8.baidu(match.Groups[1].Value.Trim());
+                return new WebService().baidu(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^pr (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service9 = new WebService();
-                return service9.pr(match.Groups[1].Value.Trim());
+                return new WebService().pr(match.Groups[1].Value.Trim());
             }
             if (Message.Trim().Equals("joke", StringComparison.InvariantCultureIgnoreCase))
             {
-                WebService service10 = new WebService();
-                return service10.joke();
+                return new WebService().joke();
             }
             match = Regex.Match(Message, @"^wb (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service11 = new WebService();
-                return service11.wubi(match.Groups[1].Value.Trim());
+                return new WebService().wubi(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^jt (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service12 = new WebService();
-                return service12.StrConvSimplified(match.Groups[1].Value.Trim());
+                return new WebService().StrConvSimplified(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^ft (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
             {
-                WebService service13 = new WebService();
-                return service13.StrConvTraditional(match.Groups[1].Value.Trim());
+                return new WebService().StrConvTraditional(match.Groups[1].Value.Trim());
             }
             match = Regex.Match(Message, @"^md5 (.*?)$", RegexOptions.IgnoreCase | RegexOptions.Compiled);
             if (match.Success)
@@ -379,20 +366,20 @@ namespace QQRobotInterface
                 // index now points at the first character of the file name. IndexOf returns -1
                 // when no quote follows, and the check below rejects that.
                 index += "<Image FileName=\"".Length;
-                int num2 = Message.IndexOf('"', index + 1);
-                if (num2 > 0)
+                int end = Message.IndexOf('"', index + 1);
+                if (end > 0)
                 {
                     // The placeholder order differs from the argument order: {0} is the file name,
                     // {1} the time and {2} the external id. Both DateTime values are local, so the
                     // time counts seconds from local midnight of 1970-01-01.
-                    return string.Format("发现图片：http://qun.qq.com/cgi/svr/chatimg/get?pic={0}&gid={2}&time={1}\n\n", Message.Substring(index, num2 - index), (int) (DateTime.Now - DateTime.Parse("1970-1-1")).TotalSeconds, ExternalId);
+                    return string.Format("发现图片：http://qun.qq.com/cgi/svr/chatimg/get?pic={0}&gid={2}&time={1}\n\n", Message.Substring(index, end - index), (int) (DateTime.Now - DateTime.Parse("1970-1-1")).TotalSeconds, ExternalId);
                 }
             }
             if (Message.Trim().Equals("h", StringComparison.InvariantCultureIgnoreCase)) return "\r\n使用方法为命令+空格+参数，可用命令如下\r\nhelp：查看小I帮助菜单，例如：help\r\nkuaidi：查看快递帮助菜单，例如：kuaidi\r\nip：查询IP地址或者域名所属地，例如：ip solralio.cn\r\nid：查询身份证号码，例如：id 220103198810101010\r\ntoday：查询历史上的今天，例如：today\r\nm：查询手机号码归属地，例如：m 13800000000\r\ntq：查询天气预报，例如：tq 上海\r\njoke：讲一个笑话，例如：joke\r\nalexa：查询网站alexa排名，例如：alexa solralio.cn\r\nbaidu：查询网站百度收录数，例如：baidu solralio.cn\r\npr：查询网站 Google PR值，例如：pr solralio.cn\r\nwb：查询五笔字根，例如：wb 发\r\njt：转化成简体字，例如：jt 我想要轉化成簡體啊\r\nft：转化成繁体字，例如：ft 我想要转化成简体啊\r\nlt：发起QQ聊天，例如：lt 10001\r\nmd5：计算MD5值，例如：md5 admin\r\nqh：区号，例如：qh 0571或者qh 上海\r\nyb：邮编，例如：yb 0571或者yb 上海\r\n";
-            string str = Xiaoi.xiaoi.chatXiaoi(Message);
+            string reply = Xiaoi.xiaoi.chatXiaoi(Message);
             // Literal backslash-r sequences in the chat reply become carriage returns. A null or
             // empty reply gets the fixed fallback text.
-            if (!string.IsNullOrEmpty(str)) return str.Replace(@"\r", "\r"); else return "您的问题是在太高深了，我还没有学会。[face15.gif]\n您可以发送help来查看我会哪些内容。";
+            if (!string.IsNullOrEmpty(reply)) return reply.Replace(@"\r", "\r"); else return "您的问题是在太高深了，我还没有学会。[face15.gif]\n您可以发送help来查看我会哪些内容。";
         }
 
         /// <summary>
