@@ -389,67 +389,66 @@ namespace QQRobotInterface
         /// </summary>
         private string ChangeState()
         {
-            string str = "您好，现在的时间是：" + DateTime.Now.ToString() + "，\n";
+            string greeting = "您好，现在的时间是：" + DateTime.Now.ToString() + "，\n";
             switch (DateTime.Now.Hour)
             {
                 case 1:
-                    return (str + "一点多啦！别忘了休息哦！");
+                    return (greeting + "一点多啦！别忘了休息哦！");
 
                 case 2:
-                    return (str + "你真是工作狂啊，该休息了，身体是革命的本钱！");
+                    return (greeting + "你真是工作狂啊，该休息了，身体是革命的本钱！");
 
                 case 3:
-                    return (str + "午夜三点！你还不准备睡觉吗？");
+                    return (greeting + "午夜三点！你还不准备睡觉吗？");
 
                 case 4:
-                    return (str + "凌晨四点多了，一定要把您这种忘我的工作精神上报中央！");
+                    return (greeting + "凌晨四点多了，一定要把您这种忘我的工作精神上报中央！");
 
                 case 5:
-                    return (str + "您是刚起床还是还没睡啊？");
+                    return (greeting + "您是刚起床还是还没睡啊？");
 
                 case 6:
-                    return (str + "早上好！新一天又开始啦！有什么打算呢？");
+                    return (greeting + "早上好！新一天又开始啦！有什么打算呢？");
 
                 case 7:
-                    return (str + "吃过早饭了吗？");
+                    return (greeting + "吃过早饭了吗？");
 
                 case 8:
                 case 9:
                 case 10:
-                    return (str + "早！又是忙碌的一天！");
+                    return (greeting + "早！又是忙碌的一天！");
 
                 case 11:
-                    return (str + "快中午啦，准备做饭了呀！");
+                    return (greeting + "快中午啦，准备做饭了呀！");
 
                 case 12:
-                    return (str + "中午好！你吃饭了吗？");
+                    return (greeting + "中午好！你吃饭了吗？");
 
                 case 13:
                 case 14:
-                    return (str + "下午好，准备准备要上班了！");
+                    return (greeting + "下午好，准备准备要上班了！");
 
                 case 15:
-                // 0x10 to 0x17 are hours 16 to 23.
-                case 0x10:
-                case 0x11:
-                    return (str + "下午好！");
+                case 16:
+                case 17:
+                    return (greeting + "下午好！");
 
-                case 0x12:
-                case 0x13:
-                    return (str + "新闻联播你看了吗？吃晚饭了没？");
+                case 18:
+                case 19:
+                    return (greeting + "新闻联播你看了吗？吃晚饭了没？");
 
                 case 20:
-                case 0x15:
-                case 0x16:
-                    return (str + "别工作了，找个电影看看睡觉吧？");
+                case 21:
+                case 22:
+                    return (greeting + "别工作了，找个电影看看睡觉吧？");
 
-                case 0x17:
-                    return (str + "不早了，快休息吧？");
+                case 23:
+                    return (greeting + "不早了，快休息吧？");
 
                 case 0:
-                    return (str + "午夜时分，你可要注意身体呢！");
+                    return (greeting + "午夜时分，你可要注意身体呢！");
             }
-            return str;
+            return greeting;
         }
     }
 }
