@@ -212,7 +212,7 @@ namespace QQRobotInterface
                     {
                         if (que.Count > 0)
                         {
-                            Response.Write(que.Dequeue() as string);
+                            Response.Write(que.Dequeue());
                         }
                     }
                 }
